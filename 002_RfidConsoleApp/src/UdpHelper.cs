@@ -1,0 +1,131 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+namespace RfidConsoleApp
+{
+    public class UdpHelper
+    {
+        public bool IsUdpcRecvStart = false;
+        private UdpClient udpclient = null;
+        public Action<byte[], EndPoint> ReceiveDataAction;
+        /// <summary>
+        /// 绑定本地节点
+        /// </summary>
+        public bool Init(int port)
+        {
+            try
+            {
+                // Binding to the port on any address; on failure the client stays null, which
+                // makes Send and OpenReceive do nothing.
+                udpclient = new UdpClient(port);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                udpclient = null;
+                return false;
+            }
+        }
+        /// <summary>
+        /// 绑定本地节点
+        /// </summary>
+        public bool Init(string ip, int port)
+        {
+            try
+            {
+                //本机IP和监听端口号
+                IPEndPoint localhostpoint = new IPEndPoint(IPAddress.Parse(ip), port);
+                udpclient = new UdpClient(localhostpoint);
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                udpclient = null;
+                return false;
+            }
+
+
+        }
+        public void Send(byte[] bytes, IPEndPoint RemoteEndPoint)
+        {
+            try
+            {
+                if (udpclient == null)
+                {
+                    return;
+                }
+                // The buffer is handed to the socket asynchronously, so the caller must not change
+                // it until the send completes.
+                udpclient.BeginSend(bytes, bytes.Length, RemoteEndPoint, new AsyncCallback(SendCallback), null);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+        }
+        private void SendCallback(IAsyncResult ar)
+        {
+            // If CloseReceive disposes the client before this runs, EndSend throws on a
+            // thread-pool thread with no handler here.
+            int sentBytes = udpclient.EndSend(ar);
+            if (sentBytes == 0)
+            {
+                Console.WriteLine("Send a message failure...");
+            }
+        }
+
+        public void CloseReceive()
+        {
+            if (IsUdpcRecvStart)
+            {
+                IsUdpcRecvStart = false;
+                // Closing the client also stops sending; this instance cannot be reused without
+                // calling Init again.
+                udpclient.Close();
+                Console.WriteLine("udpclient.Close()");
+            }
+        }
+        public void OpenReceive(Action<byte[], EndPoint> action)
+        {
+            ReceiveDataAction = action;
+            if (!IsUdpcRecvStart)
+            {
+                // The flag is set even when no client exists, so a later Init alone will not start
+                // receiving.
+                IsUdpcRecvStart = true;
+                if (udpclient != null)
+                    udpclient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
+                Console.WriteLine("udpclient.Open()");
+            }
+        }
+        private void ReceiveCallback(IAsyncResult ar)
+        {
+
+            IPEndPoint loaclIpendPoint = null;
+            byte[] busffs = null;
+            try
+            {
+                // The endpoint is filled with the sender's address, not the local one, despite the
+                // variable name.
+                busffs = udpclient.EndReceive(ar, ref loaclIpendPoint);
+                ReceiveDataAction?.Invoke(busffs, loaclIpendPoint);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+            finally
+            {
+                // Receiving is rearmed even after an exception so one bad datagram does not stop
+                // the loop; clearing the flag ends it.
+                if (IsUdpcRecvStart && udpclient != null)
+                    udpclient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
+            }
+        }
+
+    }
+}
