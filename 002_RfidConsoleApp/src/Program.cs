@@ -11,7 +11,7 @@ namespace RfidConsoleApp
             Console.WriteLine("Hello World RFID!");
             // Init binds to this address, so it must belong to a local interface or the socket
             // stays null and the sends below do nothing.
-            string localip = "192.168.30.158";
+            string localip = args.Length > 0 ? args[0] : "192.168.30.158";
             int localport = 9000;
 
             MyUdpHelper = new UdpHelper();
@@ -19,7 +19,7 @@ namespace RfidConsoleApp
             // Receiving starts before the first send so that the login reply is not missed.
             MyUdpHelper.OpenReceive(ReceiveData);
 
-            string stip = "192.168.30.108";
+            string stip = args.Length > 1 ? args[1] : "192.168.30.108";
             int stport = 4099;
             //远端地址
             IPEndPoint remoteip = new IPEndPoint(IPAddress.Parse(stip), stport);
