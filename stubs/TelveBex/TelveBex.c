@@ -66,12 +66,12 @@ static int is_target(int i, const char *devIp)
     return readers[i][0] && (strcmp(devIp, "0") == 0 || strcmp(readers[i], devIp) == 0);
 }
 
-static int check_target(const char *devIp)
+static int has_target(const char *devIp)
 {
     for (int i = 0; devIp && i < MAX_READERS; i++)
         if (is_target(i, devIp))
-            return TELVEBEX_OK;
-    return TELVEBEX_ERR_READER_READER_NOT_EXIST;
+            return 1;
+    return 0;
 }
 
 static int card_ok(uint32_t cardNo, uint32_t mode)
@@ -141,7 +141,7 @@ int TelveBex_CallLabel(const char *devIp, uint32_t slot, uint32_t cardNo, uint32
         return TELVEBEX_ERR_SDK_NOT_INIT;
     if (slot < 1 || !card_ok(cardNo, mode) || keepSeconds < 1 || keepSeconds > 10)
         return TELVEBEX_ERR_PARAM_WRONG;
-    if (check_target(devIp) != TELVEBEX_OK)
+    if (!has_target(devIp))
         return TELVEBEX_ERR_READER_READER_NOT_EXIST;
     for (int i = 0; i < MAX_READERS; i++)
     {
@@ -163,7 +163,7 @@ int TelveBex_BulkCallLabel(const char *devIp, uint32_t slot, uint32_t keepSecond
     for (uint32_t n = 0; n < cardNum; n++)
         if (!card_ok(card[n].cardNo, card[n].mode))
             return TELVEBEX_ERR_PARAM_WRONG;
-    if (check_target(devIp) != TELVEBEX_OK)
+    if (!has_target(devIp))
         return TELVEBEX_ERR_READER_READER_NOT_EXIST;
     for (int i = 0; i < MAX_READERS; i++)
     {
@@ -183,7 +183,7 @@ int TelveBex_SmsNotify(const char *devIp, uint32_t slot, uint32_t cardNo, uint32
         return TELVEBEX_ERR_SDK_NOT_INIT;
     if (slot < 1 || !card_ok(cardNo, 0) || code > 3 || content == NULL || content[0] != '#')
         return TELVEBEX_ERR_PARAM_WRONG;
-    if (check_target(devIp) != TELVEBEX_OK)
+    if (!has_target(devIp))
         return TELVEBEX_ERR_READER_READER_NOT_EXIST;
     for (int i = 0; i < MAX_READERS; i++)
         if (is_target(i, devIp))
