@@ -17,7 +17,8 @@ namespace RfidConsoleApp
             try
             {
                 // Binding to the port on any address; on failure the client stays null, which
-                // makes Send and OpenReceive do nothing.
+                // makes Send and OpenReceive do nothing. A client from an earlier Init is closed first.
+                CloseReceive();
                 udpclient = new UdpClient(port);
                 return true;
             }
@@ -36,6 +37,7 @@ namespace RfidConsoleApp
             try
             {
                 //本机IP和监听端口号
+                CloseReceive();
                 IPEndPoint localhostpoint = new IPEndPoint(IPAddress.Parse(ip), port);
                 udpclient = new UdpClient(localhostpoint);
 
@@ -69,12 +71,18 @@ namespace RfidConsoleApp
         }
         private void SendCallback(IAsyncResult ar)
         {
-            // If CloseReceive disposes the client before this runs, EndSend throws on a
-            // thread-pool thread with no handler here.
-            int sentBytes = udpclient.EndSend(ar);
-            if (sentBytes == 0)
+            try
             {
-                Console.WriteLine("Send a message failure...");
+                // If CloseReceive disposes the client before this runs, EndSend throws.
+                int sentBytes = udpclient.EndSend(ar);
+                if (sentBytes == 0)
+                {
+                    Console.WriteLine("Send a message failure...");
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
             }
         }
 
@@ -88,17 +96,17 @@ namespace RfidConsoleApp
                 udpclient.Close();
                 Console.WriteLine("udpclient.Close()");
             }
+            else
+                udpclient?.Close(); // a client used only for sending is closed too, freeing its port
         }
         public void OpenReceive(Action<byte[], EndPoint> action)
         {
             ReceiveDataAction = action;
-            if (!IsUdpcRecvStart)
+            // Without a client the flag stays clear, so OpenReceive after a later Init starts receiving.
+            if (!IsUdpcRecvStart && udpclient != null)
             {
-                // The flag is set even when no client exists, so a later Init alone will not start
-                // receiving.
                 IsUdpcRecvStart = true;
-                if (udpclient != null)
-                    udpclient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
+                udpclient.BeginReceive(new AsyncCallback(ReceiveCallback), null);
                 Console.WriteLine("udpclient.Open()");
             }
         }

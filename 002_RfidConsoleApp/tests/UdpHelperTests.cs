@@ -27,9 +27,22 @@ namespace RfidConsoleApp.Tests
         }
 
         [Fact]
-        public void InitOnForeignAddressFails()
+        public async Task InitOnForeignAddressFailsAndALaterInitReceives()
         {
-            Assert.False(new UdpHelper().Init("192.0.2.1", 9103));
+            UdpHelper receiver = new UdpHelper();
+            Assert.False(receiver.Init("192.0.2.1", 9103));
+            receiver.OpenReceive((bytes, ep) => { });
+            receiver.CloseReceive();
+
+            Assert.True(receiver.Init("127.0.0.1", 9103));
+            TaskCompletionSource<byte[]> got = new TaskCompletionSource<byte[]>();
+            receiver.OpenReceive((bytes, ep) => got.TrySetResult(bytes));
+            UdpHelper sender = new UdpHelper();
+            Assert.True(sender.Init("127.0.0.1", 9106));
+            sender.Send(new byte[] { 7 }, new IPEndPoint(IPAddress.Loopback, 9103));
+
+            Assert.Same(got.Task, await Task.WhenAny(got.Task, Task.Delay(5000)));
+            receiver.CloseReceive();
         }
 
         [Fact]
