@@ -182,9 +182,8 @@ namespace RfidConsoleApp
             // yields 8 bytes; CRC_Data stays null until CreateMsg_buffer fills it.
             Msg_Data data = new Msg_Data();
             data.Msg_Head = new Msg_Head();
-            byte[] head = Encoding.ASCII.GetBytes("DSRF");
-            data.Msg_Head.ProtocolType = head;
-            data.Msg_Head.Version = Convert.ToByte(0x02);
+            data.Msg_Head.ProtocolType = Encoding.ASCII.GetBytes("DSRF");
+            data.Msg_Head.Version = 0x02;
             data.Msg_Head.Msg_ID = id;
             return data;
         }
@@ -224,8 +223,7 @@ namespace RfidConsoleApp
             Msg_Data data = GetMsgHead_Buffer(Msg_ID.Heart_Beat_REQ);
             // A heartbeat carries no data field, so the CRC covers only the two zero length bytes.
             data.Data = null;
-            byte[] len = new byte[] { 0x00, 0x00 };
-            data.Data_Length = len;
+            data.Data_Length = new byte[] { 0x00, 0x00 };
             return CreateMsg_buffer(data);
         }
         /// <summary>
@@ -244,7 +242,7 @@ namespace RfidConsoleApp
             data.Data = new byte[7]; // {Slot, cardID[0], cardID[1], cardID[2], cardID[3], seconds, Mode};
             // Only the low byte of Slot is kept; Convert.ToByte below throws instead for seconds
             // or Mode outside 0..255.
-            data.Data[0] = (byte)Convert.ToInt32(Slot);//给data.Data赋值
+            data.Data[0] = (byte)Slot;//给data.Data赋值
             Array.Copy(cardid, 0, data.Data, 1, 4);
             data.Data[5] = Convert.ToByte(seconds);
             data.Data[6] = Convert.ToByte(Mode);
@@ -263,12 +261,12 @@ namespace RfidConsoleApp
             // Encoding.Default is UTF-8 on .NET Core, so one Chinese character takes 3 bytes of
             // the 110-byte text limit.
             byte[] msgbuffer = Encoding.Default.GetBytes(smsg);
-            byte[] idbuff = BitConverter.GetBytes(Convert.ToInt32(id)).Reverse().ToArray();
+            byte[] idbuff = BitConverter.GetBytes(id).Reverse().ToArray();
             Msg_Data data = GetMsgHead_Buffer(Msg_ID.Call_EleLabel_MSG_REQ);
             // The data field is fixed at 124 bytes: 14 bytes of prefix plus up to 110 bytes of
             // text, zero-padded.
             data.Data = new byte[124];
-            data.Data[0] = (byte)Convert.ToInt32(2);
+            data.Data[0] = 2;
             Array.Copy(idbuff, 0, data.Data, 1, 4);
             byte[] count = new byte[2];
             // The two bytes at offsets 5 and 6 are always written as zero.
@@ -285,7 +283,7 @@ namespace RfidConsoleApp
             // 13 holds the stored text length.
             if (msgbuffer.Length > 110)
             {
-                data.Data[13] = Convert.ToByte(110);
+                data.Data[13] = 110;
                 Array.Copy(msgbuffer, 0, data.Data, 14, 110);
             }
             else
