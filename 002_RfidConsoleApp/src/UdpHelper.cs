@@ -113,14 +113,13 @@ namespace RfidConsoleApp
         private void ReceiveCallback(IAsyncResult ar)
         {
 
-            IPEndPoint loaclIpendPoint = null;
-            byte[] busffs = null;
+            IPEndPoint remoteIpEndPoint = null;
+            byte[] buffs = null;
             try
             {
-                // The endpoint is filled with the sender's address, not the local one, despite the
-                // variable name.
-                busffs = udpclient.EndReceive(ar, ref loaclIpendPoint);
-                ReceiveDataAction?.Invoke(busffs, loaclIpendPoint);
+                // The endpoint is filled with the sender's address.
+                buffs = udpclient.EndReceive(ar, ref remoteIpEndPoint);
+                ReceiveDataAction?.Invoke(buffs, remoteIpEndPoint);
             }
             catch (Exception e)
             {
